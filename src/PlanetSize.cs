@@ -21,6 +21,7 @@ public class PlanetSize : MonoBehaviour {
         eventcamera.transform.parent.parent.SetParent(null);
         var supergo = Instantiate(planet);
         planetmaster.currentPlanet = supergo;
+        FindObjectOfType<UiQuality>().planet = supergo;
         // Uses a copy of the mesh, because TileManager inverts the mesh it is given and Clear
         // destroys it.
         supergo.GetComponent<MeshFilter>().mesh = Instantiate(mesh);
