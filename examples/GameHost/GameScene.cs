@@ -256,7 +256,8 @@ public static class GameScene
         var pivot = Child("Pivot", rig);
         var main = Child("Main Camera", pivot);
         main.tag = "MainCamera";
-        main.transform.localPosition = new Vector3(0, 0, -12);
+        main.transform.localPosition = new Vector3(0, 6, -10);
+        main.transform.LookAt(Vector3.zero);
         var camera = main.Add<Camera>();
         var input = main.Add<InputHandler>();
         main.Add<GameCamera>(g => g.myInput = input);

@@ -112,14 +112,13 @@ public class UiTests
     {
         TestScene.Build();
         var cam = Camera.main.transform;
+        float distance = cam.position.magnitude;
         Input.mouseScrollDelta = new Vector2(0, 1);
         Mouse(640, 360);
         Frames(20);
-        Assert.Equal(10f, cam.position.magnitude, 2);
+        Assert.Equal(distance * 5 / 6, cam.position.magnitude, 2);
         foreach (int b in new[] { 0, 2 })
         {
-            // Above the pick plane (y 0: nothing is hit).
-            cam.position += Vector3.up * 3;
             float x = cam.position.x;
             Drag(b, 200, 40, 0);
             Assert.True(cam.position.x < x - 1);
