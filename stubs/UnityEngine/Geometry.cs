@@ -17,12 +17,6 @@ namespace UnityEngine
         public float y { get; set; }
         public float width { get; set; }
         public float height { get; set; }
-        public float xMin => x;
-        public float yMin => y;
-        public float xMax => x + width;
-        public float yMax => y + height;
-        public Vector2 center => new Vector2(x + width / 2f, y + height / 2f);
-        public Vector2 size => new Vector2(width, height);
     }
 
     public struct Ray
@@ -47,12 +41,6 @@ namespace UnityEngine
 
     public struct Plane
     {
-        public Plane(Vector3 inNormal, Vector3 inPoint)
-        {
-            normal = inNormal.normalized;
-            distance = Vector3.Dot(normal, inPoint);
-        }
-
         public Vector3 normal { get; set; }
         public float distance { get; set; }
 

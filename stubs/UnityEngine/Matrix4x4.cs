@@ -12,7 +12,6 @@ namespace UnityEngine
         public float m02, m12, m22, m32;
         public float m03, m13, m23, m33;
 
-        public static Matrix4x4 zero => new Matrix4x4();
         public static Matrix4x4 identity => new Matrix4x4 { m00 = 1, m11 = 1, m22 = 1, m33 = 1 };
 
         public float this[int row, int col]
@@ -35,8 +34,6 @@ namespace UnityEngine
             }
         }
 
-        public Vector4 GetColumn(int c) => new Vector4(this[0, c], this[1, c], this[2, c], this[3, c]);
-
         public void SetColumn(int c, Vector4 v)
         {
             this[0, c] = v.x;
@@ -58,16 +55,10 @@ namespace UnityEngine
             return m;
         }
 
-        public static Vector4 operator *(Matrix4x4 m, Vector4 v) => new Vector4(
-            m.m00 * v.x + m.m01 * v.y + m.m02 * v.z + m.m03 * v.w,
-            m.m10 * v.x + m.m11 * v.y + m.m12 * v.z + m.m13 * v.w,
-            m.m20 * v.x + m.m21 * v.y + m.m22 * v.z + m.m23 * v.w,
-            m.m30 * v.x + m.m31 * v.y + m.m32 * v.z + m.m33 * v.w);
-
         public Vector3 MultiplyPoint(Vector3 p)
         {
-            Vector4 v = this * new Vector4(p.x, p.y, p.z, 1);
-            return new Vector3(v.x / v.w, v.y / v.w, v.z / v.w);
+            float w = m30 * p.x + m31 * p.y + m32 * p.z + m33;
+            return MultiplyPoint3x4(p) / w;
         }
 
         public Vector3 MultiplyPoint3x4(Vector3 p) => new Vector3(
@@ -92,7 +83,7 @@ namespace UnityEngine
                 float det = a0 * b5 - a1 * b4 + a2 * b3 + a3 * b2 - a4 * b1 + a5 * b0;
                 if (det == 0)
                 {
-                    return zero;
+                    return new Matrix4x4();
                 }
                 float k = 1 / det;
                 return new Matrix4x4

@@ -85,7 +85,6 @@ namespace UnityEngine
                 }
                 return new Vector3(Wrap(ex), Wrap(ey), Wrap(ez));
             }
-            set => this = Euler(value);
         }
 
         public static Quaternion LookRotation(Vector3 forward, Vector3 up)

@@ -137,7 +137,7 @@ namespace UnityEngine
     public class Shader : Object
     {
         static readonly Dictionary<string, Shader> shaders = new Dictionary<string, Shader>();
-        public static readonly Dictionary<string, object> globals = new Dictionary<string, object>();
+        static readonly Dictionary<string, object> globals = new Dictionary<string, object>();
 
         public static Shader Find(string name)
         {
@@ -159,7 +159,7 @@ namespace UnityEngine
     public class Material : Object
     {
         public Shader shader;
-        public readonly Dictionary<string, Texture> textures = new Dictionary<string, Texture>();
+        readonly Dictionary<string, Texture> textures = new Dictionary<string, Texture>();
 
         public Material(Shader shader)
         {

@@ -1,11 +1,10 @@
 // A stand-in for the Unity engine: Transform and RectTransform, the pose of an object in its
 // hierarchy.
-using System.Collections;
 using System.Collections.Generic;
 
 namespace UnityEngine
 {
-    public class Transform : Component, IEnumerable
+    public class Transform : Component
     {
         [SerializeField]
         Vector3 m_LocalPosition;
@@ -53,12 +52,6 @@ namespace UnityEngine
             set { m_LocalRotation = parent == null ? value : Quaternion.Inverse(parent.rotation) * value; }
         }
 
-        public Vector3 eulerAngles
-        {
-            get { return rotation.eulerAngles; }
-            set { rotation = Quaternion.Euler(value); }
-        }
-
         public Vector3 lossyScale
         {
             get { return parent == null ? m_LocalScale : Vector3.Scale(parent.lossyScale, m_LocalScale); }
@@ -86,21 +79,6 @@ namespace UnityEngine
         {
             get { return parentTransform; }
             set { SetParent(value); }
-        }
-
-        public int childCount
-        {
-            get { return children.Count; }
-        }
-
-        public Transform GetChild(int index)
-        {
-            return children[index];
-        }
-
-        public IEnumerator GetEnumerator()
-        {
-            return children.ToArray().GetEnumerator();
         }
 
         // Keeps the world pose, as the engine does by default.

@@ -70,6 +70,6 @@ public class ToolTests
         var ao = new[] { 0.875f, 1, 1.125f }.Select(y => GameTriangle.CalculateAo(y, 0, v)).ToList();
         v.ao = 0.5f;
         ao.Add(GameTriangle.CalculateAo(1, 0, v));
-        Assert.Equal(new[] { 0.375f, 0.75f, 0.875f, 0.375f }, ao.Select(a => Mathf.Round(a * a * 1e4f) / 1e4f));
+        Assert.Equal(new[] { 0.375f, 0.75f, 0.875f, 0.375f }, ao.Select(a => System.MathF.Round(a * a * 1e4f) / 1e4f));
     }
 }
