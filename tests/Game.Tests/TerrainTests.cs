@@ -58,6 +58,9 @@ public class TerrainTests
         Assert.Equal(verts.Max(v => v.transform.localPosition.y), tileManager.poles[0].transform.localPosition.y);
         Assert.Equal(verts.Min(v => v.transform.localPosition.y), tileManager.poles[1].transform.localPosition.y);
         Assert.All(verts, v => Assert.Equal(2, v.fluidVerts.Count));
+        // The cubes copy the mesh as Setup sees it, inverted.
+        var faces = tileManager.mesh.triangles;
+        Assert.Equal(new[] { faces[1], faces[0], faces[2] }, tileManager.cubeAo.GetComponent<MeshFilter>().sharedMesh.triangles.Take(3));
     }
 
     /// <summary>
