@@ -35,10 +35,6 @@ public class ModuleDealer : MonoBehaviour
             {
                 if (moduleTypes[0] == types[r] && moduleTypes[1] == types[(r + 1) % 3] && moduleTypes[2] == types[(r + 2) % 3])
                 {
-                    if (debug)
-                    {
-                        Debug.LogFormat("{0}: {1} turned {2} thirds", name, module.name, r);
-                    }
                     GameObject go = Instantiate(module);
                     go.transform.SetParent(parent);
                     go.transform.localPosition = offset;
