@@ -37,11 +37,11 @@ public class UiButtonSet : MonoBehaviour {
 		// spread around 1.
 		int counter = -uiButtons.Length / 2;
 		foreach (var b in uiButtons) {
-			counter++;
             b.Select(b == inUiButton);
 			if (b.on && audio) {
 				audioSource.pitch = 1f - (float)counter/(float)uiButtons.Length;
 			}
+			counter++;
 		}
 		if (audio) {
 			audioSource.PlayOneShot(clip);

@@ -60,7 +60,7 @@ namespace EvleLia
         public static string DumpHeightMaterialInts(this HeightMaterial.Ints hmi)
         {
             StringBuilder sb = new StringBuilder();
-            sb.Append("{ ints: [");
+            sb.Append("{ ints: ");
             sb.AppendJoinedArray(", ", hmi.ints);
             sb.AppendFormat("; middle: {0}", hmi.middle);
             sb.Append('}');

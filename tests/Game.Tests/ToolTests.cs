@@ -54,7 +54,7 @@ public class ToolTests
         ps.mesh = new Mesh { name = "m", vertices = new Vector3[3] };
         Assert.Equal("centerHeight: 1.5, hasHeight: True, isTriangle: True, myType: 3", tm.DumpTileMaterial());
         Assert.Equal("VertMaterial X (type: 2)", vm.DumpVertMaterial());
-        Assert.Equal("HeightMaterial X (types: [{ ints: [[0, 1]; middle: 1}])", hm.DumpHeightMaterial());
+        Assert.Equal("HeightMaterial X (types: [{ ints: [0, 1]; middle: 1}])", hm.DumpHeightMaterial());
         Assert.Equal("X (BrushSize, size: 2)", bs.DumpBrushSize());
         Assert.Equal("X (PlanetSize, mesh: m (UnityEngine.Mesh) (vertexCount = 3), planet: , toEnable: )", ps.DumpPlanetSize());
     }

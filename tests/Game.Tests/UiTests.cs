@@ -97,6 +97,7 @@ public class UiTests
         Assert.Same(set.uiButtons.Last().transform, set.marker.transform.parent);
         var pitch = set.GetComponent<AudioSource>().played.Select(x => x.Value).ToArray();
         Assert.All(pitch.Skip(1).Zip(pitch, (a, b) => a - b), step => Assert.Equal(-0.2f, step, 4));
+        Assert.Equal(1f, pitch[2], 4);
         var marker = (RectTransform)set.marker.transform;
         float d = marker.anchoredPosition3D.magnitude;
         var image = set.uiButtons.Last().GetComponent<Image>();
