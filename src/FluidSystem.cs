@@ -80,6 +80,7 @@ public class FluidSystem : MonoBehaviour
         }
         mesh.uv2 = uv2;
         mesh.uv3 = uv3;
+        mesh.colors = colors;
     }
 
     /// <summary>

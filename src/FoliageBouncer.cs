@@ -34,7 +34,7 @@ public class FoliageBouncer : MonoBehaviour
     void FixedUpdate()
     {
         // Clamps the tilt to within maxAngle degrees of identity before the spring acts.
-        transform.localRotation = Quaternion.RotateTowards(Quaternion.identity, transform.rotation, maxAngle);
+        transform.localRotation = Quaternion.RotateTowards(Quaternion.identity, transform.localRotation, maxAngle);
         Quaternion targetRot = Quaternion.Inverse(transform.localRotation);
         // The velocity moves 10% of the way toward the inverse of the tilt each step, then loses
         // 1% toward identity, which gives a damped oscillation.

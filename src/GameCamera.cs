@@ -35,7 +35,7 @@ public class GameCamera : MonoBehaviour
 
         // Pans on a horizontal plane at the height of the clicked point, so that point stays under
         // the cursor.
-        groundPlane.distance = aMouseClick.start3dPos.y;
+        groundPlane.distance = -aMouseClick.start3dPos.y;
         float distOld;
         if (groundPlane.Raycast(mouseOld, out distOld))
         {

@@ -45,7 +45,7 @@ public class GameEdge
         {
             Vector3 v0 = gameVerts[0].transform.localToWorldMatrix.MultiplyPoint3x4(Vector3.up * 0.2f);
             Vector3 v1 = gameVerts[1].transform.localToWorldMatrix.MultiplyPoint3x4(Vector3.up * 0.2f);
-            Vector3 flowDir = v0 - v1;
+            Vector3 flowDir = v1 - v0;
             Vector3 startPos = (v0 + v1)* 0.5f;
             Vector3 endPos = startPos + flowDir * fluidEdge.flow;
             Debug.DrawLine(startPos, endPos, Color.red);

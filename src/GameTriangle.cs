@@ -173,7 +173,7 @@ public class GameTriangle
         {
             // Barycentric weight of the point for corner i: 1 at that corner and 0 on the opposite
             // edge, and the three always add up to 1.
-            influences[i] = (triangleMiddleHeight/3 - Vector3.Dot(pos, triangleCornerDirections[i]))/triangleMiddleHeight;
+            influences[i] = (triangleMiddleHeight/3 + Vector3.Dot(pos, triangleCornerDirections[i]))/triangleMiddleHeight;
         }
         return influences;
     }

@@ -67,7 +67,7 @@ public class ModuleDealer : MonoBehaviour
                 colors[i] = new Color(0, 0, 0, 1);
                 for (int k = 0; k < 3; k++)
                 {
-                    float weight = (middleHeight / 3 - Vector3.Dot(pos, triangleCornerDirections[k])) / middleHeight;
+                    float weight = (middleHeight / 3 + Vector3.Dot(pos, triangleCornerDirections[k])) / middleHeight;
                     colors[i] += cornerColors[k] * weight;
                 }
             }

@@ -151,7 +151,7 @@ public class TileManager : MonoBehaviour {
 		}
 
 
-		Dictionary<int, GameEdge> gameEdges = new Dictionary<int, GameEdge>();
+		Dictionary<long, GameEdge> gameEdges = new Dictionary<long, GameEdge>();
 		
 		foreach (var gt in gameTriangles) {
 			var gtVerts = gt.GetGameVerts();
@@ -159,9 +159,8 @@ public class TileManager : MonoBehaviour {
 				var vert1 = gtVerts[i];
 				var vert2 = gtVerts[(i+1)%3];
 				
-				// The product is the same for either vertex order, so a shared edge is built only
-				// once; unrelated pairs with equal products would also be merged.
-				int hash = vert1.GetHashCode() * vert2.GetHashCode();
+				// The key is the same for either vertex order, so a shared edge is built only once.
+				long hash = (long)Mathf.Min(vert1.vert, vert2.vert) * mesh.vertexCount + Mathf.Max(vert1.vert, vert2.vert);
 				if (!gameEdges.ContainsKey(hash)) {
 					var gameEdge = new GameEdge();
 					gameEdge.tileManager = this;

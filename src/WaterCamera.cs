@@ -10,6 +10,8 @@ public class WaterCamera : MonoBehaviour {
 
     private void UpdateCamera()
     {
+        // The old texture is freed before a new one takes its place.
+        if (myCamera.targetTexture != null) Destroy(myCamera.targetTexture);
         // A third of the screen with a 24-bit depth buffer, so 1920x1080 gives 640x360.
         myCamera.targetTexture = new RenderTexture(Screen.width / 3, Screen.height / 3, 24);
         WaterMaterial.SetTexture("_MainTex", myCamera.targetTexture);

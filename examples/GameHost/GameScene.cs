@@ -99,7 +99,7 @@ public static class GameScene
         go.Add<Module>(m => m.moduleInfo = new Module.ModuleInfo { types = types, height = 1 });
         var mesh = new Mesh();
         var directions = new[] { new Vector3(-0.8660254f, 0, 0.5f), new Vector3(0, 0, -1), new Vector3(0.8660254f, 0, 0.5f) };
-        mesh.vertices = Enumerable.Range(0, 3).Select(k => directions[k] * -(Mathf.Sqrt(3) / 3) + Vector3.up * rise(types[k])).ToArray();
+        mesh.vertices = Enumerable.Range(0, 3).Select(k => directions[k] * (Mathf.Sqrt(3) / 3) + Vector3.up * rise(types[k])).ToArray();
         mesh.normals = new[] { Vector3.up, Vector3.up, Vector3.up };
         mesh.triangles = new[] { 0, 1, 2 };
         go.Add<MeshFilter>(f => f.sharedMesh = mesh);

@@ -8,8 +8,7 @@ namespace EvleLia
     public static class LoadSaveTools
     {
         /// <summary>
-        /// Writes one GAMEVERT node with the vert's index, integer height and brush name. The brush
-        /// must not be null.
+        /// Writes one GAMEVERT node with the vert's index, integer height and brush name.
         /// </summary>
         public static ConfigParser.NodeDefinition Save (this GameVert vert, int idx)
         {
@@ -26,8 +25,8 @@ namespace EvleLia
             vert.ClearVert();
             // Throws if the height text is not an integer.
             vert.height = int.Parse(node.GetValue(HeightKey));
-            // A brush name no longer present in the scene leaves the brush null.
-            vert.brush = EvleLia.GetBrushByName(node.GetValue(BrushKey));
+            // A brush name no longer present in the scene keeps the vert's current brush.
+            vert.brush = EvleLia.GetBrushByName(node.GetValue(BrushKey)) ?? vert.brush;
         }
 
         public const string GameVertKey = "GAMEVERT";

@@ -39,6 +39,7 @@ namespace UnityEngine
         public float distance;
     }
 
+    // A point p lies on the plane where Dot(normal, p) + distance = 0, as in the engine.
     public struct Plane
     {
         public Vector3 normal { get; set; }
@@ -52,7 +53,7 @@ namespace UnityEngine
             {
                 return false;
             }
-            float t = (distance - Vector3.Dot(ray.origin, normal)) / d;
+            float t = (-distance - Vector3.Dot(ray.origin, normal)) / d;
             if (t < 0)
             {
                 return false;

@@ -106,6 +106,8 @@ public class TerrainTests
         Assert.Equal(tileManager.gameTriangles.Length * 3 + vert.gameTriangles.Count * 3, raised.Length);
         Assert.All(raised, p => Assert.True(corners.Min(c => Vector3.Distance(c, p)) < 1e-4f));
         Assert.Contains(raised, p => Vector3.Distance(p, corners[Array.IndexOf(Verts(tileManager), vert)]) < 1e-4f);
+        // Each corner is coloured by its own weight alone.
+        Assert.All(meshes.SelectMany(f => f.sharedMesh.colors), c => Assert.Equal(1, Mathf.Max(c.r, Mathf.Max(c.g, c.b)), 4));
         var neighbour = vert.gameTriangles[0].GetGameVerts().First(v => v != vert);
         Assert.Equal(1, vert.ao);
         Assert.Equal(1 - 1f / neighbour.gameTriangles.Count, neighbour.ao, 4);

@@ -16,6 +16,10 @@ public class ToolTests
         Assert.Equal(f.maxAngle, pushed, 2);
         TestScene.Frames(60);
         Assert.True(Quaternion.Angle(Quaternion.identity, f.transform.localRotation) < pushed / 10);
+        // Under a turned planet it stays at rest.
+        f.transform.parent.rotation = Quaternion.Euler(30, 0, 0);
+        TestScene.Frames(5);
+        Assert.True(Quaternion.Angle(Quaternion.identity, f.transform.localRotation) < pushed / 10);
     }
 
     /// <summary>J18: a unit tile fitted onto three points.</summary>

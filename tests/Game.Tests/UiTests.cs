@@ -113,6 +113,12 @@ public class UiTests
     {
         TestScene.Build();
         var cam = Camera.main.transform;
+        // A pan keeps the clicked point, here at height 1, under the cursor.
+        cam.GetComponent<InputHandler>().MMB.start3dPos = Vector3.up;
+        System.Func<float, Vector3> under = x => { var r = Camera.main.ScreenPointToRay(new Vector3(x, 200, 0)); return r.GetPoint((1 - r.origin.y) / r.direction.y); };
+        var picked = under(640);
+        Drag(2, 200, 40, 0);
+        Assert.True(Vector3.Distance(picked, under(840)) < 1e-3f);
         float distance = cam.position.magnitude;
         Input.mouseScrollDelta = new Vector2(0, 1);
         Mouse(640, 360);
@@ -197,6 +203,12 @@ public class UiTests
         var water = Find("Water Camera").GetComponent<Camera>();
         Assert.Equal(cam.localPosition, water.transform.localPosition);
         Assert.Equal((Screen.width / 3, Screen.height / 3), (water.targetTexture.width, water.targetTexture.height));
+        // A resize frees the old texture.
+        var texture = water.targetTexture;
+        (Screen.width, Screen.height) = (960, 540);
+        Frames(1);
+        (Screen.width, Screen.height) = (1280, 720);
+        Assert.True(texture == null && water.targetTexture.width == 320);
     }
 
     /// <summary>J16: zoom 0 from three radii out, 1 at the surface; the sun blends by it.</summary>
