@@ -13,41 +13,34 @@ public class UiPlanet : MonoBehaviour
     {
 
 
-        GameObject g = gameObject; // self
-
-        Color[] c = { Color.red, Color.green, Color.blue };
+        Color[] colors = { Color.red, Color.green, Color.blue };
 
         // Each triangle goes in as four vertices with its first corner doubled, so 12 triangle
         // indices give 16 vertices, always a multiple of four.
-        List<UIVertex> v = new List<UIVertex>();
+        List<UIVertex> vertices = new List<UIVertex>();
         for (int j = 0; j<mesh.triangles.Length; j += 3) // loop over triangles in UI mesh
         {
 
-            bool h = true;
-
-            UIVertex[] p = new UIVertex[3];
+            UIVertex[] corners = new UIVertex[3];
             for (int i = 0; i < 3; i++) // loop over vertices in triangle
             {
-                int x = mesh.triangles[j + i];
-                p[i] = new UIVertex();
-                p[i].position = mesh.vertices[x];
-                p[i].normal = mesh.normals[x];
+                int index = mesh.triangles[j + i];
+                corners[i] = new UIVertex();
+                corners[i].position = mesh.vertices[index];
+                corners[i].normal = mesh.normals[index];
                 // Corners are colored red, green and blue by their place in the triangle.
-                p[i].color = c[i];
+                corners[i].color = colors[i];
             }
 
-            if (h)
-            {
-                v.Add(p[0]);
-                v.AddRange(p);
-            }
+            vertices.Add(corners[0]);
+            vertices.AddRange(corners);
         }
 
-        CanvasRenderer d = g.GetComponent<CanvasRenderer>();
-        d.Clear();
-        d.SetMaterial(pMat, null);
+        CanvasRenderer canvasRenderer = GetComponent<CanvasRenderer>();
+        canvasRenderer.Clear();
+        canvasRenderer.SetMaterial(pMat, null);
 
-        d.SetVertices(v);
+        canvasRenderer.SetVertices(vertices);
     }
 
     // Update is called once per frame

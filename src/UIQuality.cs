@@ -32,10 +32,10 @@ public class UiQuality : MonoBehaviour, IPointerClickHandler
         if (hq) planet.GetComponent<Planet>().CreateClouds();
         else
         {
-            Cloud[] l = planet.GetComponentsInChildren<Cloud>();
-            foreach (Cloud c in l)
+            Cloud[] clouds = planet.GetComponentsInChildren<Cloud>();
+            foreach (Cloud cloud in clouds)
             {
-                 Destroy(c.gameObject);
+                 Destroy(cloud.gameObject);
             }
 
             planet.GetComponent<Planet>().cloudFlow.LowQualityMesh();
@@ -55,15 +55,15 @@ public class UiQuality : MonoBehaviour, IPointerClickHandler
         GetComponent<Image>().sprite = !hq ? off : on;
 
         // render UI Screen on/off
-        foreach (Renderer R in renderers)
+        foreach (Renderer renderer in renderers)
         {
-            R.enabled = hq;
+            renderer.enabled = hq;
         }
 
         // cast shadows or not
-        foreach (Light l in lights)
+        foreach (Light light in lights)
         {
-            l.shadows = !hq ? LightShadows.None : LightShadows.Soft;
+            light.shadows = !hq ? LightShadows.None : LightShadows.Soft;
         }
 
         // enable vignette & antialias
@@ -73,7 +73,7 @@ public class UiQuality : MonoBehaviour, IPointerClickHandler
         SetPlanetQuality();
     }
 
-    public void OnPointerClick(PointerEventData d)
+    public void OnPointerClick(PointerEventData eventData)
     {
         // Flipped before SetQuality so every setting follows the new value.
         hq = !hq;
