@@ -16,8 +16,8 @@ public class FluidSystem : MonoBehaviour
     private Vector2[] uv2;
     private Vector2[] uv3;
     private Color[] colors;
-    private GameVert[] GameVerts;
-    private GameVert.FluidVert[] FluidVerts;
+    private GameVert[] gameVerts;
+    private GameVert.FluidVert[] fluidVerts;
     private Vector3[] flows;
     public float density = 1.0f;
     public float restSpeed = 0.1f;
@@ -48,8 +48,8 @@ public class FluidSystem : MonoBehaviour
         flows = new Vector3[mesh.vertexCount];
         colors = new Color[mesh.vertexCount];
         tangentSpace = new Matrix4x4[mesh.vertexCount];
-        GameVerts = new GameVert[mesh.vertexCount];
-        FluidVerts = new GameVert.FluidVert[mesh.vertexCount];
+        gameVerts = new GameVert[mesh.vertexCount];
+        fluidVerts = new GameVert.FluidVert[mesh.vertexCount];
         for (int i = 0; i < mesh.vertexCount; i++)
         {
             Vector3 tangent = mesh.tangents[i];
@@ -57,8 +57,8 @@ public class FluidSystem : MonoBehaviour
             Vector3 binormal = Vector3.Cross(tangent, normal);
             // Each mesh vertex position must exist as a key in gameVertsDict, or the lookup
             // throws.
-            GameVerts[i] = tileManager.gameVertsDict[mesh.vertices[i]];
-            FluidVerts[i] = GameVerts[i].fluidVerts[this];
+            gameVerts[i] = tileManager.gameVertsDict[mesh.vertices[i]];
+            fluidVerts[i] = gameVerts[i].fluidVerts[this];
             tangentSpace[i] = Matrix4x4.identity;
             tangentSpace[i].SetColumn(0, new Vector4(tangent.x, tangent.y, tangent.z, 0f));
             tangentSpace[i].SetColumn(1, new Vector4(normal.x, normal.y, normal.z, 0f));
@@ -66,17 +66,14 @@ public class FluidSystem : MonoBehaviour
             // Inverting turns the tangent, normal, binormal basis into a matrix that takes vectors
             // into that vertex's tangent space.
             tangentSpace[i] = tangentSpace[i].inverse;
-            GameVerts[i] = tileManager.gameVertsDict[mesh.vertices[i]];
-            FluidVerts[i] = GameVerts[i].fluidVerts[this];
-            Vector3 flow = FluidVerts[i].flow;
+            Vector3 flow = fluidVerts[i].flow;
             flow = tangentSpace[i].MultiplyVector(-flow);
-            uv2[i] = new Vector2(0f, GameVerts[i].height/3.0f);
-            uv3[i] = new Vector2(GameVerts[i].ao, GameVerts[i].seed);
-            colors[i] = Color.black;
+            uv2[i] = new Vector2(0f, gameVerts[i].height/3.0f);
+            uv3[i] = new Vector2(gameVerts[i].ao, gameVerts[i].seed);
             // Maps each flow component from -1..1 into 0..1 so it fits a color channel; for
             // example -1 becomes 0 and 0 becomes 0.5.
             flow = Vector3.Lerp(flow, Vector3.one,.5f); 
-            colors[i] = new Color(flow.x, flow.y, flow.z, FluidVerts[i].amount);
+            colors[i] = new Color(flow.x, flow.y, flow.z, fluidVerts[i].amount);
         }
         mesh.uv2 = uv2;
         mesh.uv3 = uv3;
@@ -91,17 +88,17 @@ public class FluidSystem : MonoBehaviour
     {
         for (int i = 0; i < mesh.vertexCount; i++)
         {
-            flows[i] = FluidVerts[i].flow;
+            flows[i] = fluidVerts[i].flow;
             flows[i] = tangentSpace[i].MultiplyVector(-flows[i]);
             flows[i] = Vector3.Lerp(flows[i], Vector3.one, 0.5f);
             colors[i].r = flows[i].x;
             colors[i].g = flows[i].y;
             colors[i].b = flows[i].z;
-            colors[i].a = FluidVerts[i].amount;
+            colors[i].a = fluidVerts[i].amount;
             // Channel x of uv2 flags the vertex under the mouse as 1, otherwise 0.
-            uv2[i].x = GameVerts[i].mouseOver?1:0;
-            uv2[i].y = GameVerts[i].height/3.0f;
-            uv3[i].x = GameVerts[i].ao;
+            uv2[i].x = gameVerts[i].mouseOver?1:0;
+            uv2[i].y = gameVerts[i].height/3.0f;
+            uv3[i].x = gameVerts[i].ao;
         }
         mesh.uv2 = uv2;
         mesh.uv3 = uv3;

@@ -89,11 +89,9 @@ public class GameEdge
         // The position of vertex 0 relative to the center is taken as the surface normal there.
         Vector3 normal = Vector3.Normalize(gameVerts[0].transform.localPosition);
         Vector3 localX = Vector3.Cross(normal, Vector3.up);
-        Vector3 dir = direction;
         // The bias is the share of the edge's direction along the local east-west axis, so fluid
         // drifts one way around the sphere.
-        float diff = Vector3.Dot(localX, dir);
-        restFlow = diff;
+        restFlow = Vector3.Dot(localX, direction);
 
     }
 

@@ -8,9 +8,9 @@ public class InputHandler : MonoBehaviour {
 
 	public bool mouseOnScreen;
 
-	public mouseClick LMB = new mouseClick(){name="LMB",i=0};
-	public mouseClick RMB = new mouseClick(){name="RMB",i=1};
-	public mouseClick MMB = new mouseClick(){name="MMB",i=2};
+	public mouseClick LMB = new mouseClick(){name="LMB",button=0};
+	public mouseClick RMB = new mouseClick(){name="RMB",button=1};
+	public mouseClick MMB = new mouseClick(){name="MMB",button=2};
 
 
 	bool isPosOnScreen(Vector3 p){
@@ -41,7 +41,7 @@ public class InputHandler : MonoBehaviour {
 	}
 
 	public class mouseClick{
-		public int i;
+		public int button;
 		public string name;
 		public state[] states;
 		public state myState;
@@ -73,7 +73,7 @@ public class InputHandler : MonoBehaviour {
 		public void Update(){
 		
 			if (myState == idle) {
-				if (Input.GetMouseButtonDown (i)) {
+				if (Input.GetMouseButtonDown (button)) {
 					myState = limbo;
 				}
 				// Recorded on every idle frame so the press frame keeps its own time and position.
@@ -89,7 +89,7 @@ public class InputHandler : MonoBehaviour {
 				if (Time.time - startTime > 0.5f) {
 					myState = hold;
 				}
-				if (Input.GetMouseButtonUp (i)) {
+				if (Input.GetMouseButtonUp (button)) {
 					myState = click;
 				}
 				// limbo.start only turns true when the state flags refresh, one frame after the
@@ -107,12 +107,12 @@ public class InputHandler : MonoBehaviour {
 				if (isDragged ()) {
 					myState = drag;
 				}
-				if (Input.GetMouseButtonUp (i)) {
+				if (Input.GetMouseButtonUp (button)) {
 					myState = idle;
 				}
 			}
 			if (myState == drag) {
-				if (Input.GetMouseButtonUp (i)) {
+				if (Input.GetMouseButtonUp (button)) {
 					myState = idle;
 				}
 			}

@@ -160,8 +160,8 @@ public class TileManager : MonoBehaviour {
 				var vert2 = gtVerts[(i+1)%3];
 				
 				// The key is the same for either vertex order, so a shared edge is built only once.
-				long hash = (long)Mathf.Min(vert1.vert, vert2.vert) * mesh.vertexCount + Mathf.Max(vert1.vert, vert2.vert);
-				if (!gameEdges.ContainsKey(hash)) {
+				long key = (long)Mathf.Min(vert1.vert, vert2.vert) * mesh.vertexCount + Mathf.Max(vert1.vert, vert2.vert);
+				if (!gameEdges.ContainsKey(key)) {
 					var gameEdge = new GameEdge();
 					gameEdge.tileManager = this;
 					gameEdge.gameVerts = new GameVert[]{vert1, vert2};
@@ -180,7 +180,7 @@ public class TileManager : MonoBehaviour {
 						};
 						gameEdge.fluidEdges.Add(fSystem, fEdge);
 					}
-					gameEdges.Add(hash, gameEdge);
+					gameEdges.Add(key, gameEdge);
 				}
 			}
 		}

@@ -39,7 +39,7 @@ public class UiButtonSet : MonoBehaviour {
 		foreach (var b in uiButtons) {
             b.Select(b == inUiButton);
 			if (b.on && audio) {
-				audioSource.pitch = 1f - (float)counter/(float)uiButtons.Length;
+				audioSource.pitch = 1f - (float)counter/uiButtons.Length;
 			}
 			counter++;
 		}
