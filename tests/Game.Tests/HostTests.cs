@@ -15,7 +15,7 @@ public class HostTests
         return output.Split("camera: ").Skip(1).ToArray();
     }
 
-    /// <summary>J5: keys F, G, H, J select Djungle, Ice, Walls, Land and turn its button on.</summary>
+    /// <summary>Keys F, G, H, J select Djungle, Ice, Walls, Land and turn its button on.</summary>
     [Fact]
     public void BrushKeysSelectTheirBrush()
     {
@@ -29,7 +29,7 @@ public class HostTests
         }
     }
 
-    /// <summary>J6: keys Y, U, T select size 2, 3, 1; the hovered vert's highlight follows.</summary>
+    /// <summary>Keys Y, U, T select size 2, 3, 1; the hovered vert's highlight follows.</summary>
     [Fact]
     public void SizeKeysResizeTheHoverHighlight()
     {
@@ -45,7 +45,7 @@ public class HostTests
         }
     }
 
-    /// <summary>J8: F5 writes a PLANET of size 240 with a GAMEVERT per mesh vertex, and logs it.</summary>
+    /// <summary>F5 writes a PLANET of size 240 with a GAMEVERT per mesh vertex, and logs it.</summary>
     [Fact]
     public void F5SavesEveryVertToTheWorkingDirectory()
     {
@@ -60,7 +60,7 @@ public class HostTests
     }
 
     /// <summary>
-    /// J9: a save of the other size switches the planet, then loads on the next frame; a save of
+    /// A save of the other size switches the planet, then loads on the next frame; a save of
     /// the current size loads at once. Heights and brushes come back and the terrain is rebuilt.
     /// </summary>
     [Fact]
@@ -82,7 +82,7 @@ public class HostTests
     }
 
     /// <summary>
-    /// J9: no file, no PLANET node or an invalid size log an error; nodes without a valid idx are
+    /// No file, no PLANET node or an invalid size log an error; nodes without a valid idx are
     /// skipped. The planet stays as it was.
     /// </summary>
     [Theory]

@@ -13,7 +13,7 @@ public class TerrainTests
     }
 
     /// <summary>
-    /// J1: the mod wakes once with its parts; a second EvleLia logs the error and goes.
+    /// The mod wakes once with its parts; a second EvleLia logs the error and goes.
     /// </summary>
     [Fact]
     public void ModWakesOnce()
@@ -40,7 +40,7 @@ public class TerrainTests
     }
 
     /// <summary>
-    /// J2: one GameVert per vertex position, every triangle and shared edge once, two poles and a
+    /// One GameVert per vertex position, every triangle and shared edge once, two poles and a
     /// FluidVert per fluid system.
     /// </summary>
     [Fact]
@@ -86,7 +86,7 @@ public class TerrainTests
     }
 
     /// <summary>
-    /// J3: a raised vert rebuilds its triangles into merged meshes whose vertices stand on the
+    /// A raised vert rebuilds its triangles into merged meshes whose vertices stand on the
     /// corners at their heights.
     /// </summary>
     [Fact]
@@ -114,7 +114,7 @@ public class TerrainTests
     }
 
     /// <summary>
-    /// J3: two neighbouring triangles whose corners fit the bridge material pair into one bridge,
+    /// Two neighbouring triangles whose corners fit the bridge material pair into one bridge,
     /// the late pass rebuilds the partner once, and no other triangle pairs.
     /// </summary>
     [Fact]
@@ -137,7 +137,7 @@ public class TerrainTests
     }
 
     /// <summary>
-    /// J4: the flow moves fluid between verts, keeps its total, and the fluid meshes' colours and
+    /// The flow moves fluid between verts, keeps its total, and the fluid meshes' colours and
     /// uv2 follow the amounts, heights and hover flag.
     /// </summary>
     [Fact]
@@ -167,7 +167,7 @@ public class TerrainTests
     }
 
     /// <summary>
-    /// J7: entering a vert makes it the planet's hoverVert and lights the verts within the brush
+    /// Entering a vert makes it the planet's hoverVert and lights the verts within the brush
     /// size's reach, a ring of neighbours more for each size; leaving clears them.
     /// </summary>
     [Fact]

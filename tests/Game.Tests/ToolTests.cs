@@ -6,7 +6,7 @@ using Xunit;
 
 public class ToolTests
 {
-    /// <summary>J17: pushed by at most maxAngle, springs back.</summary>
+    /// <summary>Pushed by at most maxAngle, springs back.</summary>
     [Fact]
     public void FoliageBounces()
     {
@@ -22,7 +22,7 @@ public class ToolTests
         Assert.True(Quaternion.Angle(Quaternion.identity, f.transform.localRotation) < pushed / 10);
     }
 
-    /// <summary>J18: a unit tile fitted onto three points.</summary>
+    /// <summary>A unit tile fitted onto three points.</summary>
     [Fact]
     public void TileDeformerFitsTheTile()
     {
@@ -38,7 +38,7 @@ public class ToolTests
         Assert.All(Enumerable.Range(0, 3), i => Assert.True(Vector3.Distance(p[i], d.offset.localToWorldMatrix.MultiplyPoint3x4(c[i])) < 1e-3f));
     }
 
-    /// <summary>J19: the debug dump strings.</summary>
+    /// <summary>The debug dump strings.</summary>
     [Fact]
     public void ToolsDumpStrings()
     {
@@ -63,7 +63,7 @@ public class ToolTests
         Assert.Equal("X (PlanetSize, mesh: m (UnityEngine.Mesh) (vertexCount = 3), planet: , toEnable: )", ps.DumpPlanetSize());
     }
 
-    /// <summary>J20: ao by height above ground and vert ao.</summary>
+    /// <summary>AO by height above ground and vert ao.</summary>
     [Fact]
     public void CalculateAo()
     {

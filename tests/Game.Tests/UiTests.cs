@@ -33,7 +33,7 @@ public class UiTests
         Mouse(640 + 5 * dx, y + 5 * dy, -1, b);
     }
 
-    /// <summary>J10: a size button swaps the planet, rig and labels.</summary>
+    /// <summary>A size button swaps the planet, rig and labels.</summary>
     [Fact]
     public void PlanetSizeSwapsThePlanet()
     {
@@ -46,7 +46,7 @@ public class UiTests
         Assert.Equal(new[] { 1f, 0.2f }, new[] { "Planet 960", "Planet 240" }.Select(n => Find(n).GetComponentInChildren<Text>().color.a));
     }
 
-    /// <summary>J11: the quality button switches every setting.</summary>
+    /// <summary>The quality button switches every setting.</summary>
     [Fact]
     public void QualitySwitchesEverySetting()
     {
@@ -70,7 +70,7 @@ public class UiTests
         }
     }
 
-    /// <summary>J11 (issue 7): it acts on the planet shown.</summary>
+    /// <summary>The quality button acts on the planet shown.</summary>
     [Fact]
     public void QualityActsOnTheNewPlanet()
     {
@@ -82,7 +82,7 @@ public class UiTests
         Assert.Equal((false, 0), (Shown().hq, Shown().GetComponentsInChildren<Cloud>().Length));
     }
 
-    /// <summary>J12: stacking, selection, pitch, marker, colours.</summary>
+    /// <summary>Stacking, selection, pitch, marker, colours.</summary>
     [Fact]
     public void ButtonSetSelectsOne()
     {
@@ -107,7 +107,7 @@ public class UiTests
         Assert.True(marker.anchoredPosition3D.magnitude < 0.01f && image.color.g > 0.99f);
     }
 
-    /// <summary>J13: scroll, drag, alt-drag move the camera.</summary>
+    /// <summary>Scroll, drag, alt-drag move the camera.</summary>
     [Fact]
     public void MouseMovesTheCamera()
     {
@@ -138,7 +138,7 @@ public class UiTests
         Assert.True(cam.position.magnitude < p.magnitude * 0.7f);
     }
 
-    /// <summary>J13: click, hold and drag states.</summary>
+    /// <summary>Click, hold and drag states.</summary>
     [Fact]
     public void ClickHoldAndDragStates()
     {
@@ -159,7 +159,7 @@ public class UiTests
         Assert.True(lmb.idle.on);
     }
 
-    /// <summary>J14: the blog button opens the page.</summary>
+    /// <summary>The blog button opens the page.</summary>
     [Fact]
     public void BlogOpensThePage()
     {
@@ -172,7 +172,7 @@ public class UiTests
         Assert.Equal("ExternalEval: window.open('http://www.author-blog.example','_blank')", log);
     }
 
-    /// <summary>J15: four coloured UI vertices a triangle.</summary>
+    /// <summary>Four coloured UI vertices a triangle.</summary>
     [Fact]
     public void UiPlanetFillsTheCanvas()
     {
@@ -184,7 +184,7 @@ public class UiTests
         Assert.Equal(Enumerable.Repeat(rgb, ui.mesh.triangles.Length / 3).SelectMany(x => x), c.vertices.Select(x => x.color));
     }
 
-    /// <summary>J16: billboard, sky, moon and water camera follow.</summary>
+    /// <summary>Billboard, sky, moon and water camera follow.</summary>
     [Fact]
     public void SkyMoonAndWaterCamera()
     {
@@ -211,7 +211,7 @@ public class UiTests
         Assert.True(texture == null && water.targetTexture.width == 320);
     }
 
-    /// <summary>J16: zoom 0 from three radii out, 1 at the surface; the sun blends by it.</summary>
+    /// <summary>Zoom 0 from three radii out, 1 at the surface; the sun blends by it.</summary>
     [Fact]
     public void SunBlendsWithTheZoom()
     {
